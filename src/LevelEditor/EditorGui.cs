@@ -220,9 +220,9 @@ public class EditorGui
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		GUILayout.BeginVertical();
 		
-		StringField("LevelAuthor", ref level.author, save, x => { x.LimitLength(40); return x; });
-		StringField("LevelAuthorEmail", ref level.authorEmail, save, x => { x.LimitLength(50); return x; });
-		StringField("LevelDescription", ref level.description, save, x => { x.LimitLength(200); return x; });
+		StringField("LevelAuthor", ref level.author, save, x => { x = x.LimitLength(40); return x; });
+		StringField("LevelAuthorEmail", ref level.authorEmail, save, x => { x = x.LimitLength(50); return x; });
+		StringField("LevelDescription", ref level.description, save, x => { x = x.LimitLength(200); return x; });
 		
 		IntField("EditorMoveLimit", ref level.MoveLimit, save);
 		IntField("EditorTimeLimit", ref level.TimeLimit, save);
@@ -904,6 +904,39 @@ public class EditorGui
 		GamePrefabs prefabs,
 		Action save,
 		int headerSize) {
+		var cellSize = (int)(40 * cellScale);
+		var originalColor = GUI.backgroundColor;
+		if (currentMode == LevelEditorMode.Palette) {
+			DrawPalette(level, getTexture2D, prefabs, cellSize, cellSize * 4, 4, rectSize);
+		}
+		if (currentMode == LevelEditorMode.Shift) {
+			ShiftButtons(save, cellSize);
+		}
+		for(int y = 0; y < currentSection.numberOfRows; ++y) {
+			int columnCount = GetNumberOfColumnsForRow(y);
+			for(int x = 0; x < columnCount; ++x) {
+				var cell = GetCell(x, y);
+				if (cell == null) {
+					continue;
+				}
+				int left = x * cellSize;
+				int top = headerSize + y * cellSize;
+				GUI.backgroundColor = cell.isAvalable ? originalColor : new Color(0.5f, 0.5f, 0.5f);
+				if (GUI.Button(new Rect(left, top, cellSize, cellSize), string.Format("{0},{1} {2}", y, x, cell)) &&
+					currentMode == LevelEditorMode.Palette &&
+					CheckItem(x, y, currentBrushCandy)) {
+					PainCell(cell, currentBrush, currentBrushCandy, currentBrushColor);
+					save();
+				}
+				if (currentMode == LevelEditorMode.Tutorial) {
+					TutorialEditor(level, save, originalColor, y, x, cell, left, top, cellSize);
+				}
+			}
+			if (currentMode == LevelEditorMode.Palette) {
+				RowButtons(level, save, columnCount, cellSize, y);
+			}
+		}
+		GUI.backgroundColor = originalColor;
 	}
 	#endregion
 
@@ -954,6 +987,7 @@ public class EditorGui
 	public static void OnLevelChanged(LevelConfig level1)
 	{
 		level = level1;
+		currentSection = level1;
 	}
 
 	public static int GetNumberOfColumnsForRow(int row) {

@@ -51,9 +51,9 @@ public abstract class AbstractPaymentService : MonoBehaviour {
         var packName = string.Empty;
 
         if (LanguageConfig.CurrentLanguage == Language.English) {
-            packName = "id=" + GlobalSetup.projectConfig.bundleID;
+            packName = "id=" + The.config.bundleID;
         } else
-            packName = "id=" + GlobalSetup.projectConfig.bundleID;
+            packName = "id=" + The.config.bundleID;
 
 		return "https://play.google.com/store/apps/details?" + packName;
     }

@@ -1,0 +1,61 @@
+// Stand-in for UnityHTTP: an HTTP request over HttpClient, waited on by a coroutine.
+using System;
+using System.Collections;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace HTTP
+{
+	public class Response
+	{
+		public int status;
+		public string Text;
+	}
+
+	public class Request
+	{
+		public static bool wwwGlobalFallback = true;
+		readonly string method, uri, body;
+		Task task;
+		public Response response;
+		public Exception exception;
+
+		public Request(string method, string uri, string body)
+		{
+			this.method = method;
+			this.uri = uri;
+			this.body = body;
+		}
+
+		public bool isDone { get { return task != null && task.IsCompleted; } }
+
+		public void Send()
+		{
+			Interlocked.Increment(ref PlayerLoop.pendingRequests);
+			task = Task.Run(() =>
+			{
+				try
+				{
+					using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+					{
+						var request = new HttpRequestMessage(new HttpMethod(method), uri) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+						var answer = client.Send(request);
+						response = new Response { status = (int)answer.StatusCode, Text = answer.Content.ReadAsStringAsync().Result };
+					}
+				}
+				catch (Exception e) { exception = e.GetBaseException(); }
+				finally { Interlocked.Decrement(ref PlayerLoop.pendingRequests); }
+			});
+		}
+
+		public IEnumerator WaitForResponse()
+		{
+			if (task == null) Send();
+			while (!isDone)
+				yield return null;
+		}
+	}
+}
