@@ -149,6 +149,14 @@ public static class PrefabLibrary
 
     public static void PreloadAllPopups()
     {
+        foreach (var type in popups.Keys)
+        {
+            if (IsPreloaded(type))
+                continue;
+            var popup = NGUITools.AddChild(GuiBase.GetPopupParent(), GetPopup(type).gameObject).GetComponent<IngamePopup>();
+            NGUITools.SetActive(popup.gameObject, false);
+            preloadedPopups[type] = popup;
+        }
     }
 
     public static IngamePopup GetPreloadedPopup(Type type)

@@ -394,11 +394,15 @@ public static class ProgressLogic
     {
         if (!IsLevelCompleted(level))
             return;
+        for (int i = 0; i < leftAmount && GetStars(level) < 3; i++)
+            GetLevelProgress(level.Campaign, level.Index).MaxScores = level.GetNeededScoreFor(GetStars(level) + 1);
     }
 
     public static void AddGold(int amount)
     {
-        Gold[GetMaxUnlockedCampaign()] += amount;
+        int gold;
+        Gold.TryGetValue(GetMaxUnlockedCampaign(), out gold);
+        Gold[GetMaxUnlockedCampaign()] = gold + amount;
         GuiBase.UpdateResourceListeners(ResourceType.Gold, "Add gold!");
     }
 

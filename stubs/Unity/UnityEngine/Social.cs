@@ -11,7 +11,7 @@ namespace UnityEngine.SocialPlatforms
 		public bool authenticated;
 
 		// Signs the device's user in; set refuse to answer as a sign-in that failed.
-		public static bool refuse;
+		public bool refuse;
 
 		public void Authenticate(Action<bool> callback)
 		{
