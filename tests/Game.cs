@@ -49,6 +49,11 @@ static class Game
         return CampaignSetup.Campaigns[campaign].Levels[index - 1];
     }
 
+    public static int Stars(Campaign campaign, int index)
+    {
+        return ProgressLogic.GetStars(Level(campaign, index), ProgressLogic.GetLevelProgress(campaign, index).MaxScores);
+    }
+
     public static void Complete(Campaign campaign, int index, int score)
     {
         The.level = Level(campaign, index);

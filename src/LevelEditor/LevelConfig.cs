@@ -215,11 +215,20 @@ public class LevelConfig : Section
 			var cellsJson = new JSONArray();
 			foreach(var cell in row.cells) {
 				var cellJson = new JsonObject();
+				// What is left out is the default: no item, a random colour, no cage, a normal cell.
 				cellJson.Add("isAvalable", cell.isAvalable);
-				cellJson.Add("startItem", cell.startItem.ToString());
-				cellJson.Add("startColor", cell.startColor.ToString());
-				cellJson.Add("cage", cell.cage);
-				cellJson.Add("cellKind", cell.cellKind.ToString());
+				if (cell.startItem != ItemKind.None) {
+					cellJson.Add("startItem", cell.startItem.ToString());
+				}
+				if (cell.startColor != ColorKind.Random) {
+					cellJson.Add("startColor", cell.startColor.ToString());
+				}
+				if (cell.cage) {
+					cellJson.Add("cage", true);
+				}
+				if (cell.cellKind != CellKind.Normal) {
+					cellJson.Add("cellKind", cell.cellKind.ToString());
+				}
 				cellsJson.Add(cellJson);
 			}
 			rowsJson.Add(cellsJson);

@@ -30,7 +30,7 @@ public static class CampaignSetup
         { Campaign.None, new CampaignConfig(Campaign.None, true, new LevelRequirementsNone()) },
         { Campaign.Meadow, new CampaignConfig(Campaign.Meadow, false, new LevelRequirementsOr
             {
-                new LevelRequirementsStars(6),
+                new LevelRequirementsTotalStars(6),
                 new LevelRequirementsRuby(50),
                 new LevelRequirementsFriends(3)
             }, Campaign.None) },
@@ -40,7 +40,8 @@ public static class CampaignSetup
                 new LevelRequirementsOr
                 {
                     new LevelRequirementsArtifact(ArtifactKind.GoldenKey),
-                    new LevelRequirementsVip()
+                    new LevelRequirementsVip(),
+                    new LevelRequirementsStars(3)
                 }
             }, Campaign.Meadow) },
     };

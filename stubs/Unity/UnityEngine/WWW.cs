@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public class WWW
 	{
-		readonly Task task;
+		Task task;
 		string body, failure;
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 
@@ -25,24 +25,26 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
+			task = Fetch(url, form);
+		}
+
+		async Task Fetch(string url, WWWForm form)
+		{
 			Interlocked.Increment(ref PlayerLoop.pendingRequests);
-			task = Task.Run(() =>
+			try
 			{
-				try
+				using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
 				{
-					using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
-					{
-						var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
-						if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
-						var response = client.Send(request);
-						body = response.Content.ReadAsStringAsync().Result;
-						headers["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
-						if (!response.IsSuccessStatusCode) failure = headers["STATUS"];
-					}
+					var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
+					if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
+					var response = await client.SendAsync(request);
+					body = await response.Content.ReadAsStringAsync();
+					headers["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+					if (!response.IsSuccessStatusCode) failure = headers["STATUS"];
 				}
-				catch (Exception e) { failure = e.GetBaseException().Message; }
-				finally { Interlocked.Decrement(ref PlayerLoop.pendingRequests); }
-			});
+			}
+			catch (Exception e) { failure = e.GetBaseException().Message; }
+			finally { Interlocked.Decrement(ref PlayerLoop.pendingRequests); }
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }

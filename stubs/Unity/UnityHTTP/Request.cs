@@ -34,21 +34,23 @@ namespace HTTP
 
 		public void Send()
 		{
+			task = Fetch();
+		}
+
+		async Task Fetch()
+		{
 			Interlocked.Increment(ref PlayerLoop.pendingRequests);
-			task = Task.Run(() =>
+			try
 			{
-				try
+				using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
 				{
-					using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
-					{
-						var request = new HttpRequestMessage(new HttpMethod(method), uri) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
-						var answer = client.Send(request);
-						response = new Response { status = (int)answer.StatusCode, Text = answer.Content.ReadAsStringAsync().Result };
-					}
+					var request = new HttpRequestMessage(new HttpMethod(method), uri) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+					var answer = await client.SendAsync(request);
+					response = new Response { status = (int)answer.StatusCode, Text = await answer.Content.ReadAsStringAsync() };
 				}
-				catch (Exception e) { exception = e.GetBaseException(); }
-				finally { Interlocked.Decrement(ref PlayerLoop.pendingRequests); }
-			});
+			}
+			catch (Exception e) { exception = e.GetBaseException(); }
+			finally { Interlocked.Decrement(ref PlayerLoop.pendingRequests); }
 		}
 
 		public IEnumerator WaitForResponse()
