@@ -19,7 +19,10 @@ static class Game
         Program.RegisterScenes();
         Application.LoadLevelAsync(0);
         Run();
+        sceneAfterStart = Application.loadedLevel;
     }
+
+    public static readonly int sceneAfterStart;
 
     public static void Start() { }
 
@@ -40,6 +43,7 @@ static class Game
 
     public static void NewProgress()
     {
+        Run();
         The.gameKind = GameKind.Campaign;
         The.progress = Progress.CreateDefaultSave();
     }

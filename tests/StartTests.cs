@@ -14,7 +14,7 @@ public class StartTests
         Assert.IsType<AndroidPlayStore>(The.paymentService);
         Assert.NotNull(Auth.currentAuth);
         Assert.Equal(Social.localUser.id, Auth.loginData.uid);
-        Assert.Equal(1, Application.loadedLevel);
+        Assert.Equal(1, Game.sceneAfterStart);
     }
 
     [Fact]
