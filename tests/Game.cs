@@ -16,6 +16,7 @@ static class Game
     {
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "match3-tests-" + Guid.NewGuid() + ".json");
         StartServer();
+        server = HttpClient.DefaultProxy;
         Program.RegisterScenes();
         Application.LoadLevelAsync(0);
         Run();
@@ -23,6 +24,9 @@ static class Game
     }
 
     public static readonly int sceneAfterStart;
+
+    // Points the game's addresses back at the servers' stand-in the game signed in with.
+    public static readonly IWebProxy server;
 
     public static void Start() { }
 
@@ -62,6 +66,11 @@ static class Game
     {
         The.level = Level(campaign, index);
         ProgressLogic.SetLevelCompleted(campaign, index, score);
+    }
+
+    public static AbstractPaymentService AddCheatsPaymentService()
+    {
+        return (AbstractPaymentService)Integration.instance.gameObject.AddComponent(typeof(The).Assembly.GetType("CheatsPaymentService"));
     }
 
     public static T Popup<T>() where T : IngamePopup

@@ -63,7 +63,7 @@ public class StartTests
         Game.Run();
         Auth.currentAuth = auth;
 
-        var cheats = (AbstractPaymentService)Integration.instance.gameObject.AddComponent(typeof(The).Assembly.GetType("CheatsPaymentService"));
+        var cheats = Game.AddCheatsPaymentService();
         cheats.SyncFriends("[{\"uid\":\"friend-device\",\"name\":\"Ann\"},{\"uid\":\"stranger\",\"name\":\"Bob\"}]");
         Game.Run();
         Object.Destroy(cheats);

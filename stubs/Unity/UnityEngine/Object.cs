@@ -74,6 +74,7 @@ namespace UnityEngine
 		public GameObject parent;
 
 		public bool activeSelf { get; private set; } = true;
+		internal bool kept { get { return keep || (parent != null && parent.kept); } }
 		public bool activeInHierarchy { get { return activeSelf && (parent == null || parent.activeInHierarchy); } }
 
 		public GameObject() : this("New Game Object") { }

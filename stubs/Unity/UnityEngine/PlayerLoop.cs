@@ -160,7 +160,7 @@ namespace UnityEngine
 
 		internal void Activate()
 		{
-			foreach (var go in GameObject.scene.Where(go => !go.keep).ToList())
+			foreach (var go in GameObject.scene.Where(go => !go.kept).ToList())
 				Object.Destroy(go);
 			Application.loadedLevel = index;
 			Application.loadedLevelName = name;
