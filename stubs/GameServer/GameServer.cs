@@ -1,5 +1,5 @@
-// Stand-in for the game's servers, on 127.0.0.1 (any host name is taken, so a proxy setting can point
-// the game's own addresses at it). It keeps everything in memory and says on its output what it did.
+// Stand-in for the game's servers, on a port of this machine (any host name is taken, so a proxy setting
+// can point the game's own addresses at it). It keeps everything in memory and says on its output what it did.
 //   /editor/  the level server: publish, getRandomChecked, getRandomUnchecked, markAsChecked, markAsBanned,
 //             rateAsChecked, rateAsBanned, rate
 //   /api/     the game API: auth/device, friends/sync, lastLevel, progress/save, progress/load

@@ -55,6 +55,16 @@ namespace Boomlagoon.JSON
 			}
 		}
 
+		internal static T Parse<T>(string text, JsonValueKind kind, System.Func<JsonElement, T> from) where T : class
+		{
+			try
+			{
+				using (var doc = JsonDocument.Parse(text ?? string.Empty))
+					return doc.RootElement.ValueKind == kind ? from(doc.RootElement) : null;
+			}
+			catch (JsonException) { return null; }
+		}
+
 		internal static string Text(System.Action<Utf8JsonWriter> write)
 		{
 			var stream = new MemoryStream();
@@ -70,15 +80,7 @@ namespace Boomlagoon.JSON
 	{
 		readonly Dictionary<string, JSONValue> values = new Dictionary<string, JSONValue>();
 
-		public static JsonObject Parse(string text)
-		{
-			try
-			{
-				using (var doc = JsonDocument.Parse(text ?? string.Empty))
-					return doc.RootElement.ValueKind == JsonValueKind.Object ? From(doc.RootElement) : null;
-			}
-			catch (JsonException) { return null; }
-		}
+		public static JsonObject Parse(string text) { return JSONValue.Parse(text, JsonValueKind.Object, From); }
 
 		internal static JsonObject From(JsonElement e)
 		{
@@ -90,7 +92,7 @@ namespace Boomlagoon.JSON
 		public void Add(string key, JSONValue value) { values[key] = value; }
 		public bool ContainsKey(string key) { return values.ContainsKey(key); }
 		public JSONValue GetValue(string key) { return values.TryGetValue(key, out var v) ? v : null; }
-		public JSONValue this[string key] { get { return GetValue(key); } set { values[key] = value; } }
+		public JSONValue this[string key] { get { return GetValue(key); } }
 		public string GetString(string key) { return GetValue(key)?.Str; }
 		public double GetNumber(string key) { return GetValue(key)?.Number ?? 0; }
 		public bool GetBoolean(string key) { return GetValue(key)?.Boolean ?? false; }
@@ -118,15 +120,7 @@ namespace Boomlagoon.JSON
 	{
 		readonly List<JSONValue> values = new List<JSONValue>();
 
-		public static JSONArray Parse(string text)
-		{
-			try
-			{
-				using (var doc = JsonDocument.Parse(text ?? string.Empty))
-					return doc.RootElement.ValueKind == JsonValueKind.Array ? From(doc.RootElement) : null;
-			}
-			catch (JsonException) { return null; }
-		}
+		public static JSONArray Parse(string text) { return JSONValue.Parse(text, JsonValueKind.Array, From); }
 
 		internal static JSONArray From(JsonElement e)
 		{

@@ -11,7 +11,6 @@ namespace HTTP
 {
 	public class Response
 	{
-		public int status;
 		public string Text;
 	}
 
@@ -46,7 +45,7 @@ namespace HTTP
 				{
 					var request = new HttpRequestMessage(new HttpMethod(method), uri) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
 					var answer = await client.SendAsync(request);
-					response = new Response { status = (int)answer.StatusCode, Text = await answer.Content.ReadAsStringAsync() };
+					response = new Response { Text = await answer.Content.ReadAsStringAsync() };
 				}
 			}
 			catch (Exception e) { exception = e.GetBaseException(); }
