@@ -15,8 +15,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.time += 1f / 30;
-			var behaviours = Live().ToList();
-			foreach (var mb in behaviours.Where(mb => !mb.started))
+			foreach (var mb in Live().Where(mb => !mb.started).ToList())
 			{
 				mb.started = true;
 				mb.Call("Start");
@@ -38,12 +37,11 @@ namespace UnityEngine
 			get { return AsyncOperation.loading != null || Live().Any(mb => !mb.started || mb.routines.Any(r => r.Busy)); }
 		}
 
-		// Runs frames until nothing waits on a request or a scene load; answers how many ran.
-		public static int RunUntilIdle(int maxFrames = 5000)
+		// Runs frames until nothing waits on a request or a scene load.
+		public static void RunUntilIdle(int maxFrames = 5000)
 		{
 			int frames = 0;
 			do { Frame(); frames++; } while (Busy && frames < maxFrames);
-			return frames;
 		}
 
 		static IEnumerable<MonoBehaviour> Live()
