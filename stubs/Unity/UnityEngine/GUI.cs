@@ -39,7 +39,7 @@ namespace UnityEngine
 		// Queues text typed into the field that follows this label, for the next pass.
 		public static void Type(string label, string text) { typeLabel = label; typeText = text; }
 
-		public static bool InputPending { get { return clickText != null || typeLabel != null; } }
+		static bool InputPending { get { return clickText != null || typeLabel != null; } }
 
 		internal static void BeginPass() { lines = new List<string>(); line = null; horizontal = 0; seen = 0; rowY = null; }
 
