@@ -55,7 +55,7 @@ public class StoreTests : IDisposable
     {
         ScenesLogic.LoadLevel(Game.Level(Campaign.None, 2));
         Game.Run();
-        The.gameLogic.score = 4321;
+        The.gameLogic.Win(4321);
         The.paymentService.CallStreamPublish(new ShareObject { type = ShareActionTypes.Win }, false);
         Assert.Contains(4321L, Social.leaderboards["LEAD_None2"]);
         Assert.Contains("LEAD_None2: 4321", Game.Output(() => The.paymentService.ShowLeaderboard(Campaign.None, 2)));

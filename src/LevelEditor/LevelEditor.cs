@@ -18,7 +18,7 @@ public class LevelEditor : MonoBehaviour
 	}
 
 	void OnGUI() {
-		EditorGui.DrawEditor(level, new Vector2(Screen.width, Screen.height), getTexture2D, prefabs, save, 0, GUI.skin);
+		EditorGui.DrawEditor(level, new Vector2(Screen.width, Screen.height), GetTexture2D, prefabs, Save, 0, GUI.skin);
 		GUILayout.BeginHorizontal();
 		if (GUILayout.Button(Localization.Get("Play"))) {
 			Play();
@@ -29,11 +29,11 @@ public class LevelEditor : MonoBehaviour
 		GUILayout.EndHorizontal();
 	}
 
-	static Texture2D getTexture2D(GameObject prefab) {
+	static Texture2D GetTexture2D(GameObject prefab) {
 		return new Texture2D(prefab.name);
 	}
 
-	void save() {
+	void Save() {
 		PlayerPrefs.SetString(SavedLevelKey, level.Serialize());
 		PlayerPrefs.Save();
 	}

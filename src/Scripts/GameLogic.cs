@@ -14,6 +14,12 @@ public class GameLogic : MonoBehaviour
         Debug.Log("Playing " + The.level.FullName + " (" + The.gameKind + "), targets " + The.level.TargetScore + "/" + The.level.TargetScore2 + "/" + The.level.TargetScore3);
     }
 
+    public void Win(int scores)
+    {
+        score = scores;
+        ProgressLogic.SetLevelCompleted(The.level.Campaign, The.level.Index, scores);
+    }
+
     void OnGUI()
     {
         ServerLevels.InGameMenu();

@@ -5,7 +5,6 @@ using Boomlagoon.JSON;
 public static class Saves
 {
     private const string ProgressKey = "progress";
-    private const string DescriptionKey = "progress_description";
 
     /// <summary>
     /// The progress saved on this device, or a new one.
@@ -27,7 +26,6 @@ public static class Saves
         if (The.gameKind != GameKind.Campaign || The.progress == null)
             return;
         PlayerPrefs.SetString(ProgressKey, The.progress.Serialize());
-        PlayerPrefs.SetString(DescriptionKey, The.progress.GetPackedNiceDescription());
         PlayerPrefs.Save();
     }
 

@@ -14,7 +14,7 @@ using System.Threading;
 
 public class GameServer
 {
-	class Level { public string id, json, author; public bool isChecked, banned; public List<string> votes = new List<string>(); }
+	class Level { public string id, json; public bool isChecked, banned; }
 
 	class Account { public string uid, progress, description; public Dictionary<string, Dictionary<int, int>> scores = new Dictionary<string, Dictionary<int, int>>(); }
 
@@ -77,7 +77,7 @@ public class GameServer
 		{
 			case "publish":
 				var json = JsonNode.Parse(WebUtility.UrlDecode(body.Substring(body.IndexOf("level=") + 6)));
-				var published = new Level { id = "L" + (levels.Count + 1), author = account };
+				var published = new Level { id = "L" + (levels.Count + 1) };
 				json["id"] = published.id;
 				published.json = json.ToJsonString();
 				levels.Add(published);
@@ -98,7 +98,6 @@ public class GameServer
 					throw new ArgumentException("UnknownLevel");
 				if (action == "markAsChecked") level.isChecked = true;
 				if (action == "markAsBanned") level.banned = true;
-				if (action.StartsWith("rate")) level.votes.Add(account + ":" + (action == "rate" ? query["rating"] : action.Substring(6)));
 				Console.WriteLine("Level server: " + action + " " + level.id + " by " + account + (action == "rate" ? " rating " + query["rating"] : ""));
 				return "OK";
 			default:

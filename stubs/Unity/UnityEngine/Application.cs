@@ -57,7 +57,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static int Max(int a, int b) { return Math.Max(a, b); }
-		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static int Clamp(int value, int min, int max) { return Math.Clamp(value, min, max); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0, 1); }
 	}

@@ -46,13 +46,12 @@ namespace UnityEngine
 			if (go != null) go.keep = true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
+		public static GameObject Instantiate(GameObject original)
 		{
-			var source = original as GameObject ?? (original as Component).gameObject;
-			var copy = new GameObject(source.name + "(Clone)");
-			foreach (var c in source.components)
+			var copy = new GameObject(original.name + "(Clone)");
+			foreach (var c in original.components)
 				copy.Attach((Component)c.MemberwiseClone());
-			return original is GameObject ? copy as T : copy.components[source.components.IndexOf((Component)(object)original)] as T;
+			return copy;
 		}
 
 		public static Object FindObjectOfType(Type type)
@@ -119,8 +118,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject;
 
-		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-
 		// Calls a message such as Awake, Start or OnGUI, when the component has it.
 		internal void Call(string message)
 		{
@@ -141,12 +138,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
-	{
-		public bool enabled = true;
-	}
-
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
 		internal List<Coroutine> routines = new List<Coroutine>();
 		internal bool started;

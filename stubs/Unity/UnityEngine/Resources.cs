@@ -34,10 +34,8 @@ namespace UnityEngine
 			finally { loading = false; }
 		}
 
-		public static T Load<T>(string path) where T : Object
+		public static T Load<T>(string path) where T : TextAsset
 		{
-			if (typeof(T) != typeof(TextAsset))
-				return Load(path) as T;
 			var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
 			return File.Exists(file) ? new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T : null;
 		}
