@@ -45,6 +45,11 @@ public class EditorTests
         Click("Bomb");
         Click("0,0 Normal Random");
         Assert.Equal("Bomb", SavedCell(0, 0).GetString("startItem"));
+        Click("Options");
+        Click("+");
+        Click("Bomb");
+        Assert.Equal("Bomb", Saved().GetArray("TargetCandies")[0].Obj.GetString("ItemKind"));
+        Click("Palette");
         Click("Row+");
         Assert.Equal(10, Saved().GetArray("rows").Length);
         Assert.Equal(10, Saved().GetNumber("numberOfRows"));
@@ -78,6 +83,11 @@ public class EditorTests
         Assert.Equal(ItemKind.None, EditorGui.GetCell(0, 1).startItem);
         Assert.Equal(ItemKind.Normal, EditorGui.GetCell(2, 0).startItem);
         Assert.Null(EditorGui.GetCell(9, 0));
+
+        var level = EditorGui.CreateNewLevel(2, 3);
+        EditorGui.OnLevelChanged(level);
+        level.numberOfColumns = 5;
+        Assert.True(EditorGui.CheckItem(0, 0, ItemKind.Bomb));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -72,6 +73,21 @@ public class ScenesTests
         popup.gameObject.SetActive(true);
         Assert.Same(popup, PrefabLibrary.GetPreloadedPopup(typeof(CompletedGamePopup)));
         Assert.False(popup.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void EveryPrefabConfigKeepsItsPopups()
+    {
+        var configs = (Resources.Load("PrefabConfigList") as GameObject).GetComponent<PrefabConfigList>().PrefabConfigs;
+        var extra = new GameObject("PrefabConfig").AddComponent<PrefabConfig>();
+        extra.Popups = new List<IngamePopup> { configs[0].Popups[0] };
+        extra.DialogFaces = new List<Texture2D>();
+        extra.MusicTracks = new List<MusicConfig>();
+        PrefabLibrary.Clear();
+        PrefabLibrary.Add(new List<PrefabConfig>(configs) { extra });
+        Assert.NotNull(PrefabLibrary.GetPopup(typeof(CompletedGamePopup)));
+        PrefabLibrary.Clear();
+        PrefabLibrary.Add(configs);
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Http;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,6 +31,23 @@ public class StartTests
         var popup = Game.Popup<ConfirmPopup>();
         Assert.Contains("InvalidArguments", popup.shown);
         popup.Ok();
+    }
+
+    [Fact]
+    public void SignInIsTriedAgainAfterAConnectionProblemAndAnErrorAnswer()
+    {
+        var auth = Auth.currentAuth;
+        var request = new DeviceAuthRequest(string.Empty, "ANDROID");
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
+        HTTP.Request.wwwGlobalFallback = true;
+        Integration.StartCoroutine(The.paymentService.RequestAuthCoroutine(request));
+        while (HTTP.Request.wwwGlobalFallback) PlayerLoop.Frame();
+        HttpClient.DefaultProxy = Game.server;
+        Game.Run();
+        request.deviceId = SystemInfo.deviceUniqueIdentifier;
+        for (var frame = 0; frame < 61 * 30; frame++) PlayerLoop.Frame();
+        Game.Run();
+        Assert.NotSame(auth, Auth.currentAuth);
     }
 
     [Fact]

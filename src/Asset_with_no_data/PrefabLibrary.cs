@@ -103,7 +103,6 @@ public static class PrefabLibrary
 
                 if (pc.Popups.Count > 0)
                 {
-                    popups.Clear();
                     foreach (IngamePopup popup in pc.Popups)
                     {
                         if (popup == null)

@@ -276,8 +276,13 @@ public class EditorGui
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			
+			var itemKind = item.ItemKind;
+			var color = item.Color;
 			EditItemKind(getTexture2D, prefabs, ref item.ItemKind);
 			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.Color);
+			if (item.ItemKind != itemKind || item.Color != color) {
+				save();
+			}
 		}
 	}
 
@@ -308,8 +313,13 @@ public class EditorGui
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			
+			var itemKind = item.ItemKind;
+			var color = item.ColorKind;
 			EditItemKind(getTexture2D, prefabs, ref item.ItemKind);
 			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.ColorKind);
+			if (item.ItemKind != itemKind || item.ColorKind != color) {
+				save();
+			}
 		}
 	}
 	
@@ -718,7 +728,7 @@ public class EditorGui
 				for (var j = 0; j < GetNumberOfColumnsForRow(i); ++j) {
 					if (j != column || i != row) {
 						var cell = GetCell(j, i);
-						if (cell.startItem != ItemKind.None) {
+						if (cell != null && cell.startItem != ItemKind.None) {
 							int cs, rs;
 							CandyHelper.GetCandyDimensions(cell.startItem, out rs, out cs);
 							if (Crosses(column, column + rowSize - 1, j, j + rs - 1) &&

@@ -18,6 +18,6 @@ public class GamePrefabs : MonoBehaviour
 
 	public Texture2D GetEditorTexture(ItemKind kind, ColorKind color, bool anyColor) {
 		var prefab = GetPrefab(kind, color, anyColor);
-		return prefab == null ? null : new Texture2D(prefab.name);
+		return prefab == null ? null : new Texture2D(1, 1) { name = prefab.name };
 	}
 }

@@ -30,7 +30,7 @@ public class LevelEditor : MonoBehaviour
 	}
 
 	static Texture2D GetTexture2D(GameObject prefab) {
-		return new Texture2D(prefab.name);
+		return new Texture2D(1, 1) { name = prefab.name };
 	}
 
 	void Save() {

@@ -114,7 +114,10 @@ public abstract class AbstractPaymentService : MonoBehaviour {
                 authWWW = WWWRequestEncoder.EncodeRequestWWWPost(request);
                 yield return StartCoroutine(authWWW.www.WaitForResponse());
                 if (authWWW.www.exception == null) {
-                    loginToken = WWWRequestEncoder.DecodeResponse(authWWW, LoginToken.Deserialize);
+                    try {
+                        loginToken = WWWRequestEncoder.DecodeResponse(authWWW, LoginToken.Deserialize);
+                    } catch (ErrorException) {
+                    }
                     if (loginToken != null) {
                         global::Auth.currentAuth = new AuthData(loginToken.loginToken);
                         global::Auth.loginData = new LoginData(loginToken);

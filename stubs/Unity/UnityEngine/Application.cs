@@ -106,7 +106,7 @@ namespace UnityEngine
 	// Art is missing: a texture is blank and known by its name.
 	public class Texture2D : Texture
 	{
-		public Texture2D(string name) { this.name = name; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public struct Vector2

@@ -58,7 +58,7 @@ namespace UnityEngine
 
 		static object Value(JsonElement json, Type type)
 		{
-			if (type == typeof(Texture2D)) return new Texture2D(json.GetString());
+			if (type == typeof(Texture2D)) return new Texture2D(1, 1) { name = json.GetString() };
 			if (type == typeof(GameObject)) return Prefab(json);
 			if (type.IsEnum) return Enum.Parse(type, json.GetString());
 			if (typeof(Component).IsAssignableFrom(type))
