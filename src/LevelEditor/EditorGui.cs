@@ -276,13 +276,8 @@ public class EditorGui
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			
-			var itemKind = item.ItemKind;
-			var color = item.Color;
-			EditItemKind(getTexture2D, prefabs, ref item.ItemKind);
-			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.Color);
-			if (item.ItemKind != itemKind || item.Color != color) {
-				save();
-			}
+			EditItemKind(getTexture2D, prefabs, ref item.ItemKind, save);
+			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.Color, save);
 		}
 	}
 
@@ -313,13 +308,8 @@ public class EditorGui
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			
-			var itemKind = item.ItemKind;
-			var color = item.ColorKind;
-			EditItemKind(getTexture2D, prefabs, ref item.ItemKind);
-			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.ColorKind);
-			if (item.ItemKind != itemKind || item.ColorKind != color) {
-				save();
-			}
+			EditItemKind(getTexture2D, prefabs, ref item.ItemKind, save);
+			EditItemColor(getTexture2D, prefabs, item.ItemKind, ref item.ColorKind, save);
 		}
 	}
 	
@@ -332,7 +322,8 @@ public class EditorGui
 		Func<GameObject, Texture2D> getTexture2D,
 		GamePrefabs prefabs,
 		ItemKind kind,
-		ref ColorKind color)
+		ref ColorKind color,
+		Action save)
 	{
 		if (CandyHelper.HasColor(kind)) {
 			List<Texture> itemCountKind;
@@ -373,12 +364,15 @@ public class EditorGui
 			kind2I.TryGetValue(color, out j);
 			var j1 = GUILayout.SelectionGrid(j, countItemArray, 5);
 			int2Kind.TryGetValue(j1, out color);
+			if (j1 != j) {
+				save();
+			}
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 		}
 	}
 
-	private static void EditItemKind(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs, ref ItemKind color)
+	private static void EditItemKind(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs, ref ItemKind color, Action save)
 	{
 		if (countKinds == null) {
 			countKinds = new List<Texture>();
@@ -405,6 +399,9 @@ public class EditorGui
 		kindToInt.TryGetValue(color, out jj);
 		var jjj = GUILayout.SelectionGrid(jj, countKindsArray, 5);
 		intToKind.TryGetValue(jjj, out color);
+		if (jjj != jj) {
+			save();
+		}
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
 	}
