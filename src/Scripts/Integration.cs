@@ -29,7 +29,7 @@ public class Integration : MonoBehaviour
     {
         if (Application.isEditor)
             return gameObject.AddComponent<CheatsPaymentService>();
-        if (The.config.TargetPlatform == BuildTargetGroupDaldeRio.AndroidPlayStoreLegacy)
+        if (The.config.TargetPlatform == BuildTargetGroup.AndroidPlayStoreLegacy)
             return gameObject.AddComponent<AndroidPlayStoreLegacy>();
         return gameObject.AddComponent<AndroidPlayStore>();
     }

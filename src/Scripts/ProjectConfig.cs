@@ -21,7 +21,7 @@ public class ProjectConfig: MonoBehaviour
         get { return string.Format("{0}.{1}", Version, LastBuildVersion); }
     }
 
-    public BuildTargetGroupDaldeRio TargetPlatform;
+    public BuildTargetGroup TargetPlatform;
 
     public string codename;
     public string bundleID;

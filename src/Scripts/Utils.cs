@@ -21,7 +21,7 @@ public enum Quality
     Fantastic
 }
 
-public enum BuildTargetGroupDaldeRio
+public enum BuildTargetGroup
 {
     AndroidPlayStore,
     AndroidPlayStoreLegacy
