@@ -525,7 +525,7 @@ public class EditorGui
 		int brushPerRow,
 		Vector2 rectSize) {
 		
-		if (brushes == null) { FillBushes(getTexture2D, prefabs); }
+		if (brushes == null) { FillBrushes(getTexture2D, prefabs); }
 		if (brushes != null) {
 			selectedBrush = GUI.SelectionGrid(
 				new Rect(
@@ -740,7 +740,7 @@ public class EditorGui
 		return true;
 	}
 
-	static void FillBushes(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs) {
+	static void FillBrushes(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs) {
 		var brushList = new List<GUIContent>();
 		
 		brushKinds = new List<BrushKind>();
@@ -826,7 +826,7 @@ public class EditorGui
 		brushes = brushList.ToArray();
 	}
 	
-	private static void PainCell(CellConfig cell, BrushKind brush, ItemKind candy, ColorKind color) {
+	private static void PaintCell(CellConfig cell, BrushKind brush, ItemKind candy, ColorKind color) {
 		if (brush == BrushKind.Available) {
 			cell.isAvalable = !cell.isAvalable;
 			return;
@@ -932,7 +932,7 @@ public class EditorGui
 				if (GUI.Button(new Rect(left, top, cellSize, cellSize), string.Format("{0},{1} {2}", y, x, cell)) &&
 					currentMode == LevelEditorMode.Palette &&
 					CheckItem(x, y, currentBrushCandy)) {
-					PainCell(cell, currentBrush, currentBrushCandy, currentBrushColor);
+					PaintCell(cell, currentBrush, currentBrushCandy, currentBrushColor);
 					save();
 				}
 				if (currentMode == LevelEditorMode.Tutorial) {

@@ -16,10 +16,10 @@ public static class ServerLevels
     }
     static IEnumerator ServerAction(string action, DictionaryFixed<string, string> getParams, DictionaryFixed<string, string> postParams = null)
     {
-        string serverParth = "http://levels.example/editor/";
+        string serverPath = "http://levels.example/editor/";
         string account = string.Format("{0}@{1}", Auth.GetClientUid(), PartnerSetup.partner);
         var ss = new StringBuilder();
-        ss.AppendFormat("{0}?action={1}&account={2}&game={3}", serverParth, WWW.EscapeURL(action), WWW.EscapeURL(account), The.config.gameGroup);
+        ss.AppendFormat("{0}?action={1}&account={2}&game={3}", serverPath, WWW.EscapeURL(action), WWW.EscapeURL(account), The.config.gameGroup);
         foreach (var param in getParams)
         {
             ss.AppendFormat("&{0}={1}", param.Key, param.Value);

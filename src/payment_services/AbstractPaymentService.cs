@@ -97,8 +97,8 @@ public abstract class AbstractPaymentService : MonoBehaviour {
         if (loginToken != null) {
             global::Auth.currentAuth = new AuthData(loginToken.loginToken);
             global::Auth.loginData = new LoginData(loginToken);
-            if (loginCredintialsWrong) {
-                loginCredintialsWrong = false;
+            if (loginCredentialsWrong) {
+                loginCredentialsWrong = false;
                 IntegrationCallbacks.OnLoginFailed("LoginCredentialsWrong");
             }
             else {
@@ -131,7 +131,7 @@ public abstract class AbstractPaymentService : MonoBehaviour {
         }
     }
 
-    bool loginCredintialsWrong;
+    bool loginCredentialsWrong;
 
     /// <summary>
 	/// Проверка кода ошибки при входе.
@@ -156,7 +156,7 @@ public abstract class AbstractPaymentService : MonoBehaviour {
                 request.email = string.Empty;
                 request.password = string.Empty;
                 IntegrationCallbacks.OnLoginFailed(exception.error);
-                if (exception.error == "LoginCredentialsWrong") loginCredintialsWrong = true;
+                if (exception.error == "LoginCredentialsWrong") loginCredentialsWrong = true;
                 return true;
 
             // Неправильная подпись кода входа

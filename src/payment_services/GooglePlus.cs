@@ -11,7 +11,7 @@ using System.Linq;
 class GooglePlus : ProxyPaymentService
 {
 #if UNITY_ANDROID
-    protected bool SocialPlatformActivated, SocialPlaltformAuthenticated;
+    protected bool SocialPlatformActivated, SocialPlatformAuthenticated;
     public Progress localProgress;
     public string localHash;
     private string uid;
@@ -44,7 +44,7 @@ class GooglePlus : ProxyPaymentService
 		{
 			PlayGamesPlatform.Activate();
 			SocialPlatformActivated = true;
-			if (!SocialPlaltformAuthenticated)
+			if (!SocialPlatformAuthenticated)
 			{
 				Debug.Log ("Google play platform activated");
 				Social.localUser.Authenticate(OnCallback);
@@ -82,7 +82,7 @@ class GooglePlus : ProxyPaymentService
 		string userId = Social.localUser.id;
         Debug.Log("Google play platform authenticated, user: " + userId);
 		
-		SocialPlaltformAuthenticated = true;
+		SocialPlatformAuthenticated = true;
 		
 		uid = userId;
 		var authRequest = GetAuthRequest();
