@@ -327,18 +327,18 @@ public class EditorGui
 	{
 		if (CandyHelper.HasColor(kind)) {
 			List<Texture> itemCountKind;
-			Dictionary<ColorKind, int> kind2I;
-			Dictionary<int, ColorKind> int2Kind;
+			Dictionary<ColorKind, int> colorToIndex;
+			Dictionary<int, ColorKind> indexToColor;
 			Texture[] countItemArray;
 			if (!countKindsColor.TryGetValue(kind, out itemCountKind)) {
 				itemCountKind = new List<Texture>();
 				countKindsColor[kind] = itemCountKind;
 				
-				kind2I = new Dictionary<ColorKind, int>();
-				kindToIntColor[kind] = kind2I;
+				colorToIndex = new Dictionary<ColorKind, int>();
+				kindToIntColor[kind] = colorToIndex;
 				
-				int2Kind = new Dictionary<int, ColorKind>();
-				intToKindColor[kind] = int2Kind;
+				indexToColor = new Dictionary<int, ColorKind>();
+				intToKindColor[kind] = indexToColor;
 				
 				int i = 0;
 				foreach(ColorKind c in Enum.GetValues(typeof(ColorKind))) {
@@ -347,24 +347,24 @@ public class EditorGui
 						return prefabs.GetPrefab(kind1, c1, false);
 					}, string.Format("EditItemColor{0}x{1}", kind, c), prefabs, getTexture2D);
 					itemCountKind.Add(asset);
-					kind2I[c] = i;
-					int2Kind[i] = c;
+					colorToIndex[c] = i;
+					indexToColor[i] = c;
 					i++;
 				}
 				countItemArray = itemCountKind.ToArray();
 				countKindsColorArray[kind] = countItemArray;
 			} else {
-				kind2I = kindToIntColor[kind];
-				int2Kind = intToKindColor[kind];
+				colorToIndex = kindToIntColor[kind];
+				indexToColor = intToKindColor[kind];
 				countItemArray = countKindsColorArray[kind];
 			}
 			
 			GUILayout.BeginHorizontal();
-			int j = 0;
-			kind2I.TryGetValue(color, out j);
-			var j1 = GUILayout.SelectionGrid(j, countItemArray, 5);
-			int2Kind.TryGetValue(j1, out color);
-			if (j1 != j) {
+			int index = 0;
+			colorToIndex.TryGetValue(color, out index);
+			var newIndex = GUILayout.SelectionGrid(index, countItemArray, 5);
+			indexToColor.TryGetValue(newIndex, out color);
+			if (newIndex != index) {
 				save();
 			}
 			GUILayout.FlexibleSpace();
@@ -372,7 +372,7 @@ public class EditorGui
 		}
 	}
 
-	private static void EditItemKind(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs, ref ItemKind color, Action save)
+	private static void EditItemKind(Func<GameObject, Texture2D> getTexture2D, GamePrefabs prefabs, ref ItemKind kind, Action save)
 	{
 		if (countKinds == null) {
 			countKinds = new List<Texture>();
@@ -395,11 +395,11 @@ public class EditorGui
 		}
 
 		GUILayout.BeginHorizontal();
-		var jj = 0;
-		kindToInt.TryGetValue(color, out jj);
-		var jjj = GUILayout.SelectionGrid(jj, countKindsArray, 5);
-		intToKind.TryGetValue(jjj, out color);
-		if (jjj != jj) {
+		var index = 0;
+		kindToInt.TryGetValue(kind, out index);
+		var newIndex = GUILayout.SelectionGrid(index, countKindsArray, 5);
+		intToKind.TryGetValue(newIndex, out kind);
+		if (newIndex != index) {
 			save();
 		}
 		GUILayout.FlexibleSpace();
@@ -991,10 +991,10 @@ public class EditorGui
 		                                getTexture2D);
 		return defaultTexture;
 	}
-	public static void OnLevelChanged(LevelConfig level1)
+	public static void OnLevelChanged(LevelConfig newLevel)
 	{
-		level = level1;
-		currentSection = level1;
+		level = newLevel;
+		currentSection = newLevel;
 	}
 
 	public static int GetNumberOfColumnsForRow(int row) {

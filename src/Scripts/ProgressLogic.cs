@@ -151,11 +151,11 @@ public static class ProgressLogic
     public static int GetTotalCompletedLevelsCount(Progress progress)
     {
         int num = 0;
-        foreach (KeyValuePair<Campaign, CampaignProgress> keyValuePair in progress.ProgressByCampaign)
+        foreach (KeyValuePair<Campaign, CampaignProgress> campaignPair in progress.ProgressByCampaign)
         {
-            foreach (KeyValuePair<int, LevelProgress> keyValuePair2 in keyValuePair.Value.levelProgress)
+            foreach (KeyValuePair<int, LevelProgress> levelPair in campaignPair.Value.levelProgress)
             {
-                if (IsCompleted(keyValuePair2.Value))
+                if (IsCompleted(levelPair.Value))
                 {
                     num++;
                 }
@@ -463,10 +463,10 @@ public static class ProgressLogic
 
     public static bool HasArtifact(ArtifactKind artifactKind)
     {
-        foreach (KeyValuePair<int, Artifact> maks in The.progress.Artifacts)
+        foreach (KeyValuePair<int, Artifact> artifactPair in The.progress.Artifacts)
         {
-            Artifact mak = maks.Value;
-            if (mak.ArtifactKind == artifactKind)
+            Artifact artifact = artifactPair.Value;
+            if (artifact.ArtifactKind == artifactKind)
             {
                 return true;
             }

@@ -54,12 +54,12 @@ public static class ScenesLogic
         PreloadScreen.Load(3, null, new System.Action<float>(MainMenuUi.SetProgress), Integration.instance);
     }
 
-    public static void LoadScene(int scene, Action<float> setProgress, MonoBehaviour gameObject)
+    public static void LoadScene(int scene, Action<float> setProgress, MonoBehaviour behaviour)
     {
         setProgress.Invoke(0);
         if (!loading)
         {
-            gameObject.StartCoroutine(LoadSceneCoroutine(scene, setProgress));
+            behaviour.StartCoroutine(LoadSceneCoroutine(scene, setProgress));
         }
         else
         {
@@ -67,12 +67,12 @@ public static class ScenesLogic
         }
     }
 
-    public static void LoadScene(string sceneString, Action<float> setProgress, MonoBehaviour gameObject)
+    public static void LoadScene(string sceneString, Action<float> setProgress, MonoBehaviour behaviour)
     {
         setProgress.Invoke(0);
         if (!loading)
         {
-            gameObject.StartCoroutine(LoadSceneCoroutine(sceneString, setProgress));
+            behaviour.StartCoroutine(LoadSceneCoroutine(sceneString, setProgress));
         }
         else
         {

@@ -35,16 +35,16 @@ public abstract class AbstractPaymentService : MonoBehaviour {
 
     internal void InitRubiesForSell() {
         List<PurchaseKind> enabled = new List<PurchaseKind>();
-        List<PurchaseKind> disabled = new List<PurchaseKind>();
+        List<PurchaseKind> all = new List<PurchaseKind>();
 
         foreach (KeyValuePair<PurchaseKind, ItemPrice> kvp in PartnerSetup.currentPartnerConfig.prices) {
             if (kvp.Key != PurchaseKind.no_ads && kvp.Key != PurchaseKind.premium_account) {
-                disabled.Add(kvp.Key);
+                all.Add(kvp.Key);
                 if (!kvp.Value.hidden) enabled.Add(kvp.Key);
             }
         }
         rubiesForSell = enabled.ToArray();
-        allRubies = disabled.ToArray();
+        allRubies = all.ToArray();
     }
 
     public virtual string GetPartnerUrl() {
