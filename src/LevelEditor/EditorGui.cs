@@ -220,9 +220,9 @@ public class EditorGui
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		GUILayout.BeginVertical();
 		
-		StringField("LevelAuthor", ref level.author, save, x => { x = x.LimitLength(40); return x; });
-		StringField("LevelAuthorEmail", ref level.authorEmail, save, x => { x = x.LimitLength(50); return x; });
-		StringField("LevelDescription", ref level.description, save, x => { x = x.LimitLength(200); return x; });
+		StringField("LevelAuthor", ref level.author, save, x => x.LimitLength(40));
+		StringField("LevelAuthorEmail", ref level.authorEmail, save, x => x.LimitLength(50));
+		StringField("LevelDescription", ref level.description, save, x => x.LimitLength(200));
 		
 		IntField("EditorMoveLimit", ref level.MoveLimit, save);
 		IntField("EditorTimeLimit", ref level.TimeLimit, save);

@@ -47,7 +47,7 @@ public class Progress
                 Campaign campaign = Campaign.None;
                 try
                 {
-                    campaign = (Campaign)(Int32)(Enum.Parse(typeof(Campaign), Utils.DecodeEncodedNonAsciiCharacters(progressByCampaignPair.Key)));
+                    campaign = (Campaign)Enum.Parse(typeof(Campaign), Utils.DecodeEncodedNonAsciiCharacters(progressByCampaignPair.Key));
                 }
                 catch (Exception e)
                 {
@@ -71,7 +71,7 @@ public class Progress
                 SpellKind boosterKind = SpellKind.None;
                 try
                 {
-                    boosterKind = (SpellKind)(Int32)(Enum.Parse(typeof(SpellKind), Utils.DecodeEncodedNonAsciiCharacters(boosterPair.Key)));
+                    boosterKind = (SpellKind)Enum.Parse(typeof(SpellKind), Utils.DecodeEncodedNonAsciiCharacters(boosterPair.Key));
                 }
                 catch (Exception e)
                 {
@@ -97,7 +97,7 @@ public class Progress
     {
 		var source = new JsonObject();
 
-        source.Add("_t", (JSONValue)"Progress");
+        source.Add("_t", "Progress");
 
         PintHelper.PushMemberName("ProgressByCampaign");
         if (ProgressByCampaign != null)
@@ -107,7 +107,7 @@ public class Progress
             {
                 PintHelper.PushMemberName(progressByCampaignPair.Key.ToString());
                 if (progressByCampaign != null)
-                    progressByCampaign.Add(progressByCampaignPair.Key.ToString(), (JSONValue)progressByCampaignPair.Value.SerializeJson());
+                    progressByCampaign.Add(progressByCampaignPair.Key.ToString(), progressByCampaignPair.Value.SerializeJson());
                 PintHelper.PopMemberName();
             }
             source.Add("ProgressByCampaign", progressByCampaign);
@@ -121,7 +121,7 @@ public class Progress
             foreach (var boosterPair in Boosters)
             {
                 PintHelper.PushMemberName(boosterPair.Key.ToString());
-                boosters.Add(boosterPair.Key.ToString(), (JSONValue)boosterPair.Value.EncryptForSave());
+                boosters.Add(boosterPair.Key.ToString(), boosterPair.Value.EncryptForSave());
                 PintHelper.PopMemberName();
             }
             source.Add("Boosters", boosters);

@@ -63,13 +63,13 @@ public class CampaignProgress
     {
         var source = new JsonObject();
         PintHelper.PushMemberName("maxUnlockedLevelIndex");
-        source.Add("maxUnlockedLevelIndex", (JSONValue)maxUnlockedLevelIndex.EncryptForSave());
+        source.Add("maxUnlockedLevelIndex", maxUnlockedLevelIndex.EncryptForSave());
         PintHelper.PopMemberName();
         var levels = new JsonObject();
         foreach (var levelPair in levelProgress)
         {
             PintHelper.PushMemberName(levelPair.Key.ToString());
-            levels.Add(levelPair.Key.ToString(), (JSONValue)levelPair.Value.SerializeJson());
+            levels.Add(levelPair.Key.ToString(), levelPair.Value.SerializeJson());
             PintHelper.PopMemberName();
         }
         source.Add("levelProgress", levels);
@@ -105,10 +105,10 @@ public class LevelProgress
     {
         var source = new JsonObject();
         PintHelper.PushMemberName("MaxScores");
-        source.Add("MaxScores", (JSONValue)MaxScores.EncryptForSave());
+        source.Add("MaxScores", MaxScores.EncryptForSave());
         PintHelper.PopMemberName();
         PintHelper.PushMemberName("TimesFailed");
-        source.Add("TimesFailed", (JSONValue)TimesFailed.EncryptForSave());
+        source.Add("TimesFailed", TimesFailed.EncryptForSave());
         PintHelper.PopMemberName();
         return source;
     }

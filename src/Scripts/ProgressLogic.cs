@@ -122,15 +122,14 @@ public static class ProgressLogic
     public static void SetLevelCompleted(Campaign campaign, int levelIndex, int scores)
     {
         CampaignProgress campaignProgress = GetCampaignProgress(campaign);
-        campaignProgress.maxUnlockedLevelIndex = (pint)Mathf.Max(campaignProgress.maxUnlockedLevelIndex, levelIndex + 1);
+        campaignProgress.maxUnlockedLevelIndex = Mathf.Max(campaignProgress.maxUnlockedLevelIndex, levelIndex + 1);
         Debug.Log("Level completed:" + campaign + " #" + levelIndex + ":" + scores);
         Wealth.ReturnLife();
-        CampaignProgress campaignProgress2 = GetCampaignProgress(campaign);
         LevelProgress levelProgress;
-        if (!campaignProgress2.levelProgress.TryGetValue(levelIndex, out levelProgress))
+        if (!campaignProgress.levelProgress.TryGetValue(levelIndex, out levelProgress))
         {
             levelProgress = new LevelProgress(scores);
-            campaignProgress2.levelProgress[levelIndex] = levelProgress;
+            campaignProgress.levelProgress[levelIndex] = levelProgress;
         }
         else
         {
@@ -141,7 +140,7 @@ public static class ProgressLogic
             LevelConfig level = The.level;
             Debug.Log("Complete level " + level.Name);
             CampaignProgress levelCampaignProgress = GetCampaignProgress(level.Campaign);
-            levelCampaignProgress.maxUnlockedLevelIndex = (pint)Mathf.Max(levelCampaignProgress.maxUnlockedLevelIndex, level.Index + 1);
+            levelCampaignProgress.maxUnlockedLevelIndex = Mathf.Max(levelCampaignProgress.maxUnlockedLevelIndex, level.Index + 1);
 
             Server.UpdateLastLevel(level.Index, level.Campaign, true, scores);
         }

@@ -36,12 +36,12 @@ public static class ScenesLogic
 
     public static void LoadMenu()
     {
-        PreloadScreen.Load(1, null, new System.Action<float>(MainMenuUi.SetProgress), Integration.instance);
+        PreloadScreen.Load(1, null, MainMenuUi.SetProgress, Integration.instance);
     }
 
     private static void LoadGame()
     {
-        PreloadScreen.Load(The.nextLevel.GetScene(), null, new System.Action<float>(MainMenuUi.SetProgress), Integration.instance);
+        PreloadScreen.Load(The.nextLevel.GetScene(), null, MainMenuUi.SetProgress, Integration.instance);
     }
 
     public static void LoadEditor()
@@ -51,7 +51,7 @@ public static class ScenesLogic
 
     public static void LoadMap()
     {
-        PreloadScreen.Load(3, null, new System.Action<float>(MainMenuUi.SetProgress), Integration.instance);
+        PreloadScreen.Load(3, null, MainMenuUi.SetProgress, Integration.instance);
     }
 
     public static void LoadScene(int scene, Action<float> setProgress, MonoBehaviour behaviour)
@@ -89,7 +89,7 @@ public static class ScenesLogic
         if (async == null) yield break;
         async.allowSceneActivation = false;
 
-        while ((async.progress < 0.9f))
+        while (async.progress < 0.9f)
         {
             var normalizedProgress = async.progress;
             if (streaming)
@@ -115,7 +115,7 @@ public static class ScenesLogic
         if (async == null) yield break;
         async.allowSceneActivation = false;
 
-        while ((async.progress < 0.9f))
+        while (async.progress < 0.9f)
         {
             var normalizedProgress = async.progress;
             if (streaming)

@@ -165,7 +165,7 @@ class GooglePlus : ProxyPaymentService
             case ShareActionTypes.Win:
                 // if we have finished the level
                 Debug.Log("Google play Score upload: leaderboard: " + GetLeaderboardName(The.level.Index, The.level.Campaign.ToString()) + " level:" + The.level.Index + " scores: " + ProgressLogic.GetCurrentScore());
-                Social.ReportScore((Int64)ProgressLogic.GetCurrentScore(), GetLeaderboardName(The.level.Index, The.level.Campaign.ToString()),
+                Social.ReportScore(ProgressLogic.GetCurrentScore(), GetLeaderboardName(The.level.Index, The.level.Campaign.ToString()),
                     success => { });
                 break;
             default:
